@@ -184,7 +184,7 @@ namespace LeaderBoard
                 // Start a vibration that lasts for 1/20th of a second
                 Microsoft.Devices.VibrateController.Default.Start(TimeSpan.FromSeconds(0.05));
 
-                Uri myIPAddress = new Uri("http://whatismyip.org");
+                Uri myIPAddress = new Uri(Environment.GetEnvironmentVariable("LEADERBOARD_ADDRESS_LOOKUP") ?? "http://whatismyip.org");
                 WebClient webClient = new WebClient();
                 webClient.DownloadStringCompleted += new DownloadStringCompletedEventHandler(Address_DownloadStringCompleted);
                 // Returns at once. The address text arrives in Address_DownloadStringCompleted,

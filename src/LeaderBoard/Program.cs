@@ -4,7 +4,7 @@ namespace LeaderBoard
 {
     /// <summary>
     /// The start. On the phone the host creates and runs Game1; on a desktop this does it, in a
-    /// 480x800 window instead of full screen.
+    /// 480x800 window instead of full screen, with the mouse standing in for the touch screen.
     /// </summary>
     static class Program
     {
@@ -14,6 +14,7 @@ namespace LeaderBoard
             {
                 GraphicsDeviceManager graphics = (GraphicsDeviceManager)game.Services.GetService(typeof(IGraphicsDeviceManager));
                 graphics.IsFullScreen = false;
+                game.Components.Add(new MouseTouchPanel(game));
                 game.Run();
             }
         }
