@@ -25,9 +25,14 @@ namespace LeaderBoard
             if (mouse.LeftButton != leftButton)
             {
                 leftButton = mouse.LeftButton;
-                TouchLocationState state = leftButton == ButtonState.Pressed ? TouchLocationState.Pressed : TouchLocationState.Released;
-                addEvent.Invoke(null, new object[] { 1, state, new Vector2(mouse.X, mouse.Y) });
+                Feed(leftButton == ButtonState.Pressed ? TouchLocationState.Pressed : TouchLocationState.Released, new Vector2(mouse.X, mouse.Y));
             }
+        }
+
+        /// <summary>Hands one finger's press or release at <paramref name="position"/> to TouchPanel.</summary>
+        public static void Feed(TouchLocationState state, Vector2 position)
+        {
+            addEvent.Invoke(null, new object[] { 1, state, position });
         }
     }
 }

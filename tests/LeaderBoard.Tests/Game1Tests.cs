@@ -61,8 +61,6 @@ namespace LeaderBoard.Tests
     public class Game1Tests : IClassFixture<GameFixture>
     {
         const string Row = "<Table><PlayerId>{0}</PlayerId><Score>{1}</Score><Moves>{2}</Moves><TimestampUTC>{3}</TimestampUTC></Table>";
-        static readonly MethodInfo addEvent = typeof(TouchPanel).GetMethod("AddEvent", BindingFlags.Static | BindingFlags.NonPublic,
-            null, new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2) }, null);
 
         readonly GameFixture fixture;
 
@@ -78,16 +76,16 @@ namespace LeaderBoard.Tests
 
         static string Scores(params string[] rows) => "<Leaderboard>" + string.Concat(rows) + "</Leaderboard>";
 
-        /// <summary>Touches (x, y) as the touch stand-in feeds it and runs a frame, waits until the game
+        /// <summary>Touches (x, y) through the touch stand-in's feed and runs a frame, waits until the game
         /// has asked <paramref name="requests"/> times and the last reply has had time to be handled,
         /// then lifts the finger. No frame is drawn while a reply may be changing the board.</summary>
         List<string> Tap(int x, int y, int requests = 1)
         {
-            addEvent.Invoke(null, new object[] { 1, TouchLocationState.Pressed, new Vector2(x, y) });
+            MouseTouchPanel.Feed(TouchLocationState.Pressed, new Vector2(x, y));
             fixture.Game.RunOneFrame();
             for (int i = 0; i < 100 && fixture.Requests.Count < requests; i++) Thread.Sleep(50);
             Thread.Sleep(300);
-            addEvent.Invoke(null, new object[] { 1, TouchLocationState.Released, new Vector2(x, y) });
+            MouseTouchPanel.Feed(TouchLocationState.Released, new Vector2(x, y));
             fixture.Game.RunOneFrame();
             fixture.Game.RunOneFrame();
             lock (fixture.Requests) return fixture.Requests.ToList();
