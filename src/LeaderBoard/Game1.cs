@@ -230,8 +230,9 @@ namespace LeaderBoard
             string fmt = "post={0}|{1}|{2}|{3}|{4}";
 
             // With request 1, timestrp 21, mdlbdy 512 and svrs 37 this gives "post=1|21|512|37|"
-            // followed by the address text, pipe-separated in that order.
-            string msg = string.Format(fmt, request, timestrp, mdlbdy, svrs, ipText);
+            // followed by the address text, pipe-separated in that order. The address text is
+            // escaped so that it stays one query value; trailing whitespace is dropped as before.
+            string msg = string.Format(fmt, request, timestrp, mdlbdy, svrs, Uri.EscapeDataString(ipText.TrimEnd()));
 
             Uri postScoreURI = new Uri(@"http://localhost:45291/Leaderboard.aspx?" + msg);
             WebClient webClient = new WebClient();
@@ -299,37 +300,45 @@ namespace LeaderBoard
                     MemoryStream stream = new MemoryStream(byteArray);
 
                     StreamReader reader = new StreamReader(stream);
-                    // A fragment that is not well-formed XML makes Load throw here.
-                    XDocument xDocument = XDocument.Load(reader);
-
-                    IEnumerable<XElement> xmlLeaderboardCollection = xDocument.Descendants("Table");
-
-                    // Each Table element must have all four children, or .Value on the missing one
-                    // throws. The query is lazy, so this happens inside the loop below.
-                    var leaderboardInfoCollection = xmlLeaderboardCollection.Select(xmlLeaderboardEntry =>
-                                            new
-                                            {
-                                                PlayerId = xmlLeaderboardEntry.Element("PlayerId").Value,
-                                                Score = xmlLeaderboardEntry.Element("Score").Value,
-                                                Moves = xmlLeaderboardEntry.Element("Moves").Value,
-                                                TimestampUTC = xmlLeaderboardEntry.Element("TimestampUTC").Value
-                                            });
-
-                    // Cleared before the lazy query runs, so a throw partway through leaves a
-                    // partial list, and a response with no Table elements leaves the board empty.
-                    leaderboard.Clear();
-
-                    foreach (var leaderboardInfo in leaderboardInfoCollection)
+                    try
                     {
-                        LeaderboardEntry leaderboardEntry = new LeaderboardEntry()
-                        {
-                            PlayerId = leaderboardInfo.PlayerId,
-                            Score = leaderboardInfo.Score,
-                            Moves = leaderboardInfo.Moves,
-                            TimestampUTC = leaderboardInfo.TimestampUTC
-                        };
+                        // A fragment that is not well-formed XML makes Load throw here; the catch
+                        // below keeps the leaderboard already shown.
+                        XDocument xDocument = XDocument.Load(reader);
 
-                        leaderboard.Add(leaderboardEntry);
+                        IEnumerable<XElement> xmlLeaderboardCollection = xDocument.Descendants("Table");
+
+                        // Each Table element must have all four children, or .Value on the missing one
+                        // throws. ToList runs the query here, before the list is cleared, so this
+                        // keeps the old list too.
+                        var leaderboardInfoCollection = xmlLeaderboardCollection.Select(xmlLeaderboardEntry =>
+                                                new
+                                                {
+                                                    PlayerId = xmlLeaderboardEntry.Element("PlayerId").Value,
+                                                    Score = xmlLeaderboardEntry.Element("Score").Value,
+                                                    Moves = xmlLeaderboardEntry.Element("Moves").Value,
+                                                    TimestampUTC = xmlLeaderboardEntry.Element("TimestampUTC").Value
+                                                }).ToList();
+
+                        // A response with no Table elements leaves the board empty.
+                        leaderboard.Clear();
+
+                        foreach (var leaderboardInfo in leaderboardInfoCollection)
+                        {
+                            LeaderboardEntry leaderboardEntry = new LeaderboardEntry()
+                            {
+                                PlayerId = leaderboardInfo.PlayerId,
+                                Score = leaderboardInfo.Score,
+                                Moves = leaderboardInfo.Moves,
+                                TimestampUTC = leaderboardInfo.TimestampUTC
+                            };
+
+                            leaderboard.Add(leaderboardEntry);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        String errorMsg = ex.Message;
                     }
                 }
             }

@@ -122,15 +122,17 @@ namespace LeaderBoard.Tests
             Assert.Equal(new[] { new[] { "a", "9", "1", "2026-12-13T10:00:00Z" }, new[] { "b", "5", "2", "2026-12-12T10:00:00Z" } }, Board);
         }
 
-        [Fact]
-        public void PostScoreSendsAScoreWithTheLookedUpAddress()
+        [Theory]
+        [InlineData("203.0.113.7")]
+        [InlineData("203.0.113.7&x=1#y")]
+        public void PostScoreSendsAScoreWithTheLookedUpAddress(string address)
         {
-            fixture.Reply = asked => (200, asked == "/ip" ? "203.0.113.7" : "");
+            fixture.Reply = asked => (200, asked == "/ip" ? address : "");
 
             List<string> asked = Tap(96, 724, 2);
 
             Assert.Equal("/ip", asked[0]);
-            Match post = Regex.Match(asked[1], @"^/Leaderboard\.aspx\?post=1\|21\|(\d+)\|(\d+)\|203\.0\.113\.7$");
+            Match post = Regex.Match(asked[1], @"^/Leaderboard\.aspx\?post=1\|21\|(\d+)\|(\d+)\|" + Regex.Escape(address) + "$");
             Assert.True(post.Success, asked[1]);
             Assert.InRange(int.Parse(post.Groups[1].Value), 0, 998);
             Assert.InRange(int.Parse(post.Groups[2].Value), 0, 99);
@@ -139,6 +141,8 @@ namespace LeaderBoard.Tests
         [Theory]
         [InlineData(200, "<Scores><Table><PlayerId>c</PlayerId><Score>1</Score><Moves>1</Moves><TimestampUTC>2026-12-11T00:00:00Z</TimestampUTC></Table></Scores>")]
         [InlineData(200, "<Leaderboard><Table><PlayerId>c</PlayerId><Score>1</Score><Moves>1</Moves><TimestampUTC>2026-12-11T00:00:00Z</TimestampUTC></Table></Leaderboard><Leaderboard></Leaderboard>")]
+        [InlineData(200, "<Leaderboard><Table><PlayerId>c</Table></Leaderboard>")]
+        [InlineData(200, "<Leaderboard><Table><PlayerId>c</PlayerId><Score>1</Score><Moves>1</Moves><TimestampUTC>2026-12-11T00:00:00Z</TimestampUTC></Table><Table><PlayerId>d</PlayerId><Score>1</Score><TimestampUTC>2026-12-11T00:00:00Z</TimestampUTC></Table></Leaderboard>")]
         [InlineData(500, "<Leaderboard></Leaderboard>")]
         public void AReplyWithoutOneLeaderboardOrThatFailsKeepsTheBoard(int status, string body)
         {
