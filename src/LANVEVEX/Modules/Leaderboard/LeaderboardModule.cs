@@ -566,9 +566,7 @@ namespace LANVEVEX.Modules.Leaderboard
 
             message.Append("User ID: ").AppendLine(userId);
             message.Append("Display Name: ").AppendLine(displayName);
-            // Throws NullReferenceException when profilePicture is null, unlike the null-tolerant
-            // printing of the other fields.
-            message.Append("Profile Picture Url: ").AppendLine(profilePicture.ToString());
+            message.Append("Profile Picture Url: ").AppendLine(profilePicture?.ToString());
             message.Append("Score: ").AppendLine(score.ToString());
             message.Append("Formatted Score: ").AppendLine(formattedScore);
             message.Append("Place: ").AppendLine(place.ToString());
