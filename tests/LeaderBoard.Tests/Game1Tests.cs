@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
@@ -6,6 +7,7 @@ using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
@@ -14,12 +16,13 @@ using Xunit;
 namespace LeaderBoard.Tests
 {
     /// <summary>
-    /// One Game1, joined as Program joins it, run frame by frame, and a listener on the port that
-    /// Game1 asks, answering what the test sets and recording what it was asked.
+    /// One Game1, joined as Program joins it, made and run frame by frame on one thread of its own, and
+    /// a listener on the port that Game1 asks, answering what the test sets and recording what it was asked.
     /// </summary>
     public sealed class GameFixture : IDisposable
     {
-        public readonly Game1 Game = new Game1();
+        public Game1 Game;
+        readonly BlockingCollection<Action> gameThreadWork = new BlockingCollection<Action>();
         public readonly List<string> Requests = new List<string>();
         public Func<string, (int Status, string Body)> Reply;
         readonly HttpListener listener = new HttpListener();
@@ -31,8 +34,22 @@ namespace LeaderBoard.Tests
             listener.Start();
             new Thread(Serve) { IsBackground = true }.Start();
 
-            ((GraphicsDeviceManager)Game.Services.GetService(typeof(IGraphicsDeviceManager))).IsFullScreen = false;
-            Game.RunOneFrame();
+            new Thread(() => { foreach (Action action in gameThreadWork.GetConsumingEnumerable()) action(); }) { IsBackground = true }.Start();
+            OnGameThread(() =>
+            {
+                Game = new Game1();
+                ((GraphicsDeviceManager)Game.Services.GetService(typeof(IGraphicsDeviceManager))).IsFullScreen = false;
+                Game.RunOneFrame();
+            });
+        }
+
+        /// <summary>Runs <paramref name="action"/> on the thread that made the game, as MonoGame
+        /// requires, and rethrows what it throws.</summary>
+        public void OnGameThread(Action action)
+        {
+            var done = new TaskCompletionSource<bool>();
+            gameThreadWork.Add(() => { try { action(); done.SetResult(true); } catch (Exception e) { done.SetException(e); } });
+            done.Task.GetAwaiter().GetResult();
         }
 
         void Serve()
@@ -54,7 +71,8 @@ namespace LeaderBoard.Tests
         public void Dispose()
         {
             listener.Close();
-            Game.Dispose();
+            OnGameThread(Game.Dispose);
+            gameThreadWork.CompleteAdding();
         }
     }
 
@@ -81,13 +99,19 @@ namespace LeaderBoard.Tests
         /// then lifts the finger. No frame is drawn while a reply may be changing the board.</summary>
         List<string> Tap(int x, int y, int requests = 1)
         {
-            MouseTouchPanel.Feed(TouchLocationState.Pressed, new Vector2(x, y));
-            fixture.Game.RunOneFrame();
+            fixture.OnGameThread(() =>
+            {
+                MouseTouchPanel.Feed(TouchLocationState.Pressed, new Vector2(x, y));
+                fixture.Game.RunOneFrame();
+            });
             for (int i = 0; i < 100 && fixture.Requests.Count < requests; i++) Thread.Sleep(50);
             Thread.Sleep(300);
-            MouseTouchPanel.Feed(TouchLocationState.Released, new Vector2(x, y));
-            fixture.Game.RunOneFrame();
-            fixture.Game.RunOneFrame();
+            fixture.OnGameThread(() =>
+            {
+                MouseTouchPanel.Feed(TouchLocationState.Released, new Vector2(x, y));
+                fixture.Game.RunOneFrame();
+                fixture.Game.RunOneFrame();
+            });
             lock (fixture.Requests) return fixture.Requests.ToList();
         }
 
@@ -105,9 +129,12 @@ namespace LeaderBoard.Tests
             Assert.Equal(new Rectangle(0, 0, 96, 48), Field<Texture2D>("GetScoresButton").Bounds);
             Assert.Equal(new Rectangle(0, 0, 96, 48), Field<Texture2D>("PostScoreButton").Bounds);
             Assert.NotNull(Field<SpriteFont>("spriteFont"));
-            fixture.Game.RunOneFrame();
             Color[] pixels = new Color[480 * 800];
-            fixture.Game.GraphicsDevice.GetBackBufferData(pixels);
+            fixture.OnGameThread(() =>
+            {
+                fixture.Game.RunOneFrame();
+                fixture.Game.GraphicsDevice.GetBackBufferData(pixels);
+            });
             Assert.Equal(Color.CornflowerBlue, pixels[0]);
             Assert.NotEqual(Color.CornflowerBlue, pixels[724 * 480 + 96]);
             Assert.NotEqual(Color.CornflowerBlue, pixels[724 * 480 + 384]);
