@@ -155,16 +155,21 @@ namespace LeaderBoard
 
                 yPos += 36;
 
-                foreach (LeaderboardEntry entry in leaderboard)
+                // The download callbacks fill the list on another thread, so it is read and filled
+                // under a lock.
+                lock (leaderboard)
                 {
-                    spriteBatch.DrawString(spriteFont, entry.PlayerId, new Vector2(10, yPos), Color.White);
-                    spriteBatch.DrawString(spriteFont, entry.Score, new Vector2(75, yPos), Color.White);
-                    spriteBatch.DrawString(spriteFont, entry.Moves, new Vector2(175, yPos), Color.White);
-                    // TimestampUTC must have at least 10 characters or Substring throws; only its
-                    // first 10 characters are shown.
-                    spriteBatch.DrawString(spriteFont, entry.TimestampUTC.Substring(0, 10), new Vector2(275, yPos), Color.Wheat);
+                    foreach (LeaderboardEntry entry in leaderboard)
+                    {
+                        spriteBatch.DrawString(spriteFont, entry.PlayerId, new Vector2(10, yPos), Color.White);
+                        spriteBatch.DrawString(spriteFont, entry.Score, new Vector2(75, yPos), Color.White);
+                        spriteBatch.DrawString(spriteFont, entry.Moves, new Vector2(175, yPos), Color.White);
+                        // TimestampUTC must have at least 10 characters or Substring throws; only its
+                        // first 10 characters are shown.
+                        spriteBatch.DrawString(spriteFont, entry.TimestampUTC.Substring(0, 10), new Vector2(275, yPos), Color.Wheat);
 
-                    yPos += 36;
+                        yPos += 36;
+                    }
                 }
             }
 
@@ -320,20 +325,23 @@ namespace LeaderBoard
                                                     TimestampUTC = xmlLeaderboardEntry.Element("TimestampUTC").Value
                                                 }).ToList();
 
-                        // A response with no Table elements leaves the board empty.
-                        leaderboard.Clear();
-
-                        foreach (var leaderboardInfo in leaderboardInfoCollection)
+                        lock (leaderboard)
                         {
-                            LeaderboardEntry leaderboardEntry = new LeaderboardEntry()
-                            {
-                                PlayerId = leaderboardInfo.PlayerId,
-                                Score = leaderboardInfo.Score,
-                                Moves = leaderboardInfo.Moves,
-                                TimestampUTC = leaderboardInfo.TimestampUTC
-                            };
+                            // A response with no Table elements leaves the board empty.
+                            leaderboard.Clear();
 
-                            leaderboard.Add(leaderboardEntry);
+                            foreach (var leaderboardInfo in leaderboardInfoCollection)
+                            {
+                                LeaderboardEntry leaderboardEntry = new LeaderboardEntry()
+                                {
+                                    PlayerId = leaderboardInfo.PlayerId,
+                                    Score = leaderboardInfo.Score,
+                                    Moves = leaderboardInfo.Moves,
+                                    TimestampUTC = leaderboardInfo.TimestampUTC
+                                };
+
+                                leaderboard.Add(leaderboardEntry);
+                            }
                         }
                     }
                     catch (Exception ex)
