@@ -155,8 +155,8 @@ namespace LeaderBoard
 
                 yPos += 36;
 
-                // The download callbacks fill the list on another thread, so it is read and filled
-                // under a lock.
+                // Leaderboard_DownloadStringCompleted fills the list on another thread, so it is read
+                // and filled under a lock.
                 lock (leaderboard)
                 {
                     foreach (LeaderboardEntry entry in leaderboard)
