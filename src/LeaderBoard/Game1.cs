@@ -229,15 +229,15 @@ namespace LeaderBoard
             string request = "1";
             string timestrp = "21";
             // Next(999) gives 0 to 998 and Next(100) gives 0 to 99.
-            string mdlbdy = new Random().Next(999).ToString();
-            string svrs = new Random().Next(100).ToString();
+            string score = new Random().Next(999).ToString();
+            string moves = new Random().Next(100).ToString();
 
             string fmt = "post={0}|{1}|{2}|{3}|{4}";
 
-            // With request 1, timestrp 21, mdlbdy 512 and svrs 37 this gives "post=1|21|512|37|"
+            // With request 1, timestrp 21, score 512 and moves 37 this gives "post=1|21|512|37|"
             // followed by the address text, pipe-separated in that order. The address text is
             // escaped so that it stays one query value; trailing whitespace is dropped as before.
-            string msg = string.Format(fmt, request, timestrp, mdlbdy, svrs, Uri.EscapeDataString(ipText.TrimEnd()));
+            string msg = string.Format(fmt, request, timestrp, score, moves, Uri.EscapeDataString(ipText.TrimEnd()));
 
             Uri postScoreURI = new Uri(@"http://localhost:45291/Leaderboard.aspx?" + msg);
             WebClient webClient = new WebClient();
