@@ -284,7 +284,7 @@ namespace LeaderBoard
                     leaderboardXML = leaderboardXML.Replace(Environment.NewLine, string.Empty);
                     leaderboardXML = leaderboardXML.Trim();
 
-                    string leaderboardStipped = string.Empty;
+                    string leaderboardStripped = string.Empty;
 
                     MatchCollection matches = Regex.Matches(leaderboardXML, @"<Leaderboard>(.*?)</Leaderboard>");
 
@@ -292,16 +292,16 @@ namespace LeaderBoard
                     // fragment empty and keeps the old list.
                     if (matches.Count == 1)
                     {
-                        leaderboardStipped = matches[0].Value;
+                        leaderboardStripped = matches[0].Value;
                     }
 
-                    if (string.IsNullOrEmpty(leaderboardStipped))
+                    if (string.IsNullOrEmpty(leaderboardStripped))
                     {
                         return;
                     }
 
-                    // leaderboardStipped should now be pure XML
-                    byte[] byteArray = Encoding.UTF8.GetBytes(leaderboardStipped);
+                    // leaderboardStripped should now be pure XML
+                    byte[] byteArray = Encoding.UTF8.GetBytes(leaderboardStripped);
                     MemoryStream stream = new MemoryStream(byteArray);
 
                     StreamReader reader = new StreamReader(stream);
